@@ -1,0 +1,6 @@
+namespace ValvaFen
+{
+    public partial class MainPage
+    {
+    }
+}
