@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 using RestSharp;
 using Newtonsoft.Json;
-using ZXing.Net.Mobile.Forms;
 using ValvaFen.Modelo;
 namespace ValvaFen.Vistas
 {

@@ -28,5 +28,13 @@ namespace ValvaFen.Modelo
         public string HoraEvento { get; set; }
         public string DuracionMinutos { get; set; }
         public string Evento { get; set; }
+        public string FechaIn { get; set; }
+        public string FechaFn { get; set; }
+        public string HoraIn { get; set; }
+        public string HoraFn { get; set; }
+        public string IsAsistencia { get; set; }
+        public string CheckIn { get; set; }
+        public string CheckOut { get; set; }
+        public string IsContinuo { get; set; }
     }
 }
