@@ -307,6 +307,8 @@ namespace Plataforma
                 return;
             preparado = true;
             Device.PlatformServices = new ServiciosDePlataforma();
+            Device.Info = new Pantalla();
+            Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new RecursosDelSistema());
             DependencyService.RegisterSingleton<IDeserializer>(new Propiedades());
             DependencyService.RegisterSingleton<IQrScanService>(new Camara());
@@ -420,9 +422,38 @@ namespace Plataforma
             public string GetHash(string texto) => throw new NotSupportedException();
             public string GetMD5Hash(string texto) => throw new NotSupportedException();
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancelacion) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Almacen();
             public void OpenUriAction(Uri uri) => throw new NotSupportedException();
             public SizeRequest GetNativeSize(VisualElement vista, double ancho, double alto) => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// A phone's screen, upright.
+        /// </summary>
+        class Pantalla : Xamarin.Forms.Internals.DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 3;
+        }
+
+        /// <summary>
+        /// The app's own storage, where image sources keep their downloads: a folder of this
+        /// machine's temporary files.
+        /// </summary>
+        class Almacen : IIsolatedStorageFile
+        {
+            static readonly string raiz = Path.Combine(Path.GetTempPath(), "uniapp-almacen");
+
+            static string Ruta(string ruta) => Path.Combine(raiz, ruta);
+
+            public Task CreateDirectoryAsync(string ruta) => Task.FromResult(Directory.CreateDirectory(Ruta(ruta)));
+            public Task<bool> GetDirectoryExistsAsync(string ruta) => Task.FromResult(Directory.Exists(Ruta(ruta)));
+            public Task<bool> GetFileExistsAsync(string ruta) => Task.FromResult(File.Exists(Ruta(ruta)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string ruta) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Ruta(ruta))));
+            public Task<Stream> OpenFileAsync(string ruta, FileMode modo, FileAccess acceso) => OpenFileAsync(ruta, modo, acceso, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string ruta, FileMode modo, FileAccess acceso, FileShare compartir) =>
+                Task.FromResult<Stream>(new FileStream(Ruta(ruta), modo, acceso, compartir));
         }
 
         class RecursosDelSistema : ISystemResourcesProvider
