@@ -1,7 +1,6 @@
 // Stand-in for the phone's Xamarin.Forms platform, which no renderer serves on this machine: it
 // starts App, shows its pages as text and feeds a user's typed commands into them, as a renderer
 // turns taps into events. The console program and the tests drive the app through this class.
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;

@@ -8,22 +8,17 @@ namespace Xamarin.Essentials
 {
     public enum GeolocationAccuracy
     {
-        Default,
-        Lowest,
-        Low,
-        Medium,
-        High,
-        Best
+        Medium
     }
 
+    /// <summary>
+    /// The accuracy asked for makes no difference to a position that a setting gives.
+    /// </summary>
     public class GeolocationRequest
     {
         public GeolocationRequest(GeolocationAccuracy accuracy)
         {
-            DesiredAccuracy = accuracy;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
     }
 
     public class Location
