@@ -31,6 +31,7 @@ object Sesion(Alumno a) => new
 object[] ComoLista(Alumno a) => a == null ? [] : [Sesion(a)];
 string NombreMes(DateTime fecha) => esMx.TextInfo.ToTitleCase(esMx.DateTimeFormat.GetMonthName(fecha.Month));
 string Hora(DateTime fecha) => fecha.ToString("dd/MM/yyyy hh:mm:ss tt", esMx);
+string Salida(Asistencia a) => a.CheckOut == null ? SinSalida : Hora(a.CheckOut.Value);
 EventoCarnet BuscarEvento(string id) => datos.Eventos.FirstOrDefault(e => e.Id == id);
 IEnumerable<EventoCarnet> EventosEnOrden() => datos.Eventos.OrderBy(e => e.Inicio);
 string Parametro(HttpRequest request, string nombre) =>
@@ -156,20 +157,20 @@ app.MapGet("/servicios/GetAsistenciaEvento", (string Id, string Id1) =>
         ? new object[] { new
         {
             NombreEvento = BuscarEvento(Id).Evento, FechaIn = Hora(a.CheckIn.Value),
-            FechaFn = a.CheckOut == null ? SinSalida : Hora(a.CheckOut.Value)
+            FechaFn = Salida(a)
         } }
         : []);
 
 app.MapGet("/servicios/GetEventosAlumnoCarnet", (string Id) =>
-    EventosEnOrden().Where(e => asistencias.TryGetValue((e.Id, Id), out var a) && a.CheckIn != null).Select(e =>
+    EventosEnOrden().Select(e => (e, a: asistencias.GetValueOrDefault((e.Id, Id)))).Where(x => x.a?.CheckIn != null).Select(x =>
     {
-        var a = asistencias[(e.Id, Id)];
+        var (e, a) = x;
         return new
         {
             Mes = e.Inicio.Month.ToString(), Dia = e.Inicio.Day.ToString(), e.Evento,
             FechaIn = e.Inicio.ToString("dd/MM/yyyy HH:mm:ss"), FechaFn = e.Fin.ToString("dd/MM/yyyy HH:mm:ss"),
             HoraIn = e.Inicio.ToString("HH:mm:ss"), HoraFn = e.Fin.ToString("HH:mm:ss"),
-            Detalle = Hora(a.CheckIn.Value) + "|" + (a.CheckOut == null ? SinSalida : Hora(a.CheckOut.Value)),
+            Detalle = Hora(a.CheckIn.Value) + "|" + Salida(a),
             IsAsistencia = a.CheckOut == null ? "No" : "Sí"
         };
     }));
