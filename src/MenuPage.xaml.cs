@@ -226,6 +226,10 @@ namespace ValvaFen.Vistas
                             Xamarin.Forms.Application.Current.Properties["NombreCarrera"] = item.NombreCarrera;
                             Xamarin.Forms.Application.Current.Properties["CicloEscolar"] = item.CicloEscolar;
                             Xamarin.Forms.Application.Current.Properties["DescripcionCiclo"] = item.DescripcionCiclo;
+                            Xamarin.Forms.Application.Current.Properties["IsVisibleFoto"] = item.IsVisibleFoto.ToString();
+                            Xamarin.Forms.Application.Current.Properties["IsVisibleNombre"] = item.IsVisibleNombre.ToString();
+                            Xamarin.Forms.Application.Current.Properties["IsCredencialRoja"] = item.IsCredencialRoja.ToString();
+                            Xamarin.Forms.Application.Current.Properties["UrlPath"] = item.UrLPath.ToString();
                             string Device = DeviceInfo.Name + "|" + DeviceInfo.Manufacturer + "|" + DeviceInfo.Version;
                             Xamarin.Forms.Application.Current.Properties["Dispositivo"] = Device;
                             App.Current.MainPage = new MenuPage();

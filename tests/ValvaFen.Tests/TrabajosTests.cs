@@ -64,6 +64,8 @@ namespace ValvaFen.Tests
             var pantalla = sesion.Ejecutar("set IntegrantesPicker 1", "tap credencialButton");
             Assert.Contains("Picker IntegrantesPicker: [20240101 - Carla Méndez Soto | 20240102 - Diego Méndez Soto] seleccionado 1", pantalla);
             Assert.Contains("Label MatriculaLabel: 20240102", pantalla);
+            Assert.Contains("Image FotoImage: https://fotos.campus.example/20240102.jpg\n", pantalla);
+            Assert.Contains("Label NombreLabel: Diego Méndez Soto (oculto)", pantalla);
         }
 
         [Fact]
