@@ -58,7 +58,7 @@ namespace Plataforma
                 case "set": Poner(resto); break;
                 case "tap": Tocar(resto); break;
                 case "select": Seleccionar(resto); break;
-                case "tab": Pestana(int.Parse(resto)); break;
+                case "tab": Pestana(resto); break;
                 case "back": Atras(); break;
                 case "scan": siguienteScan = resto; break;
                 case "quit": Terminada = true; break;
@@ -239,8 +239,9 @@ namespace Plataforma
             switch (Buscar<Element>(partes[0]))
             {
                 case Entry entrada: entrada.Text = valor; break;
-                case Stepper paso: paso.Value = double.Parse(valor, CultureInfo.InvariantCulture); break;
-                case Picker lista: lista.SelectedIndex = int.Parse(valor); break;
+                case Stepper paso when double.TryParse(valor, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var numero): paso.Value = numero; break;
+                case Picker lista when int.TryParse(valor, out var indice): lista.SelectedIndex = indice; break;
+                case Stepper or Picker: Console.WriteLine("? " + valor + " no es un número"); break;
                 default: Console.WriteLine("? no hay Entry, Stepper ni Picker " + partes[0]); break;
             }
         }
@@ -276,15 +277,30 @@ namespace Plataforma
 
         void Seleccionar(string resto)
         {
-            var partes = resto.Split(' ');
+            var partes = resto.Split(' ', 2);
+            var numero = partes.Length > 1 ? partes[1] : "";
             var lista = Buscar<ListView>(partes[0]);
-            lista.SelectedItem = lista.ItemsSource.Cast<object>().ElementAt(int.Parse(partes[1]));
+            if (lista == null)
+                Console.WriteLine("? no hay lista " + partes[0]);
+            else if (!int.TryParse(numero, out var fila))
+                Console.WriteLine("? " + numero + " no es un número");
+            else if (lista.ItemsSource?.Cast<object>().ElementAtOrDefault(fila) is { } item)
+                lista.SelectedItem = item;
+            else
+                Console.WriteLine("? " + partes[0] + " no tiene la fila " + fila);
         }
 
-        void Pestana(int numero)
+        void Pestana(string resto)
         {
-            var pestanas = mostradas.OfType<TabbedPage>().First();
-            pestanas.CurrentPage = pestanas.Children[numero];
+            var pestanas = mostradas.OfType<TabbedPage>().FirstOrDefault();
+            if (pestanas == null)
+                Console.WriteLine("? no hay pestañas");
+            else if (!int.TryParse(resto, out var numero))
+                Console.WriteLine("? " + resto + " no es un número");
+            else if (pestanas.Children.ElementAtOrDefault(numero) is { } pestana)
+                pestanas.CurrentPage = pestana;
+            else
+                Console.WriteLine("? " + pestanas.GetType().Name + " no tiene la pestaña " + numero);
         }
 
         void Atras()
