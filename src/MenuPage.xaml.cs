@@ -77,6 +77,8 @@ namespace ValvaFen.Vistas
                 Navigation.PushModalAsync(new CredencialPage());
                 NavigationPage x = new NavigationPage(new MenuPage());
             }                    
+            loader.IsRunning = false;
+            loader.IsVisible = false;
         }
 
         private void WelcomeButton_Clicked(object sender, EventArgs e)
@@ -142,27 +144,33 @@ namespace ValvaFen.Vistas
 
         private async void welcomeButton_Clicked_1(object sender, EventArgs e)
         {
-            var client = new RestClient("https://services.campus.example/servicesapp/servicios/GetUrlWelcome");
-            IRestRequest restRequest = new RestRequest(Method.GET);
-            var RestResponse = client.Execute(restRequest);
-            var CargarUrl = JsonConvert.DeserializeObject<string>(RestResponse.Content);
+            try
+            {
+                var client = new RestClient("https://services.campus.example/servicesapp/servicios/GetUrlWelcome");
+                IRestRequest restRequest = new RestRequest(Method.GET);
+                var RestResponse = await client.ExecuteAsync(restRequest);
+                var CargarUrl = JsonConvert.DeserializeObject<string>(RestResponse.Content);
 
 
-            if ( CargarUrl != null)
-            {         
-            await Xamarin.Essentials.Browser.OpenAsync(new Uri(CargarUrl), BrowserLaunchMode.SystemPreferred);
+                if ( CargarUrl != null)
+                {         
+                await Xamarin.Essentials.Browser.OpenAsync(new Uri(CargarUrl), BrowserLaunchMode.SystemPreferred);
+                }
             }
-
+            catch (Exception ex)
+            {
+                await DisplayAlert("Información", ex.Message, "Ok");
+            }
         }
 
-        private void CargarIntegrantes()
+        private async void CargarIntegrantes()
         {
             try
             {
                 var client = new RestClient("https://services.campus.example/servicesapp/servicios/GetIntegrantes");
                 IRestRequest restRequest = new RestRequest(Method.GET);
                 restRequest.AddParameter("Id", Xamarin.Forms.Application.Current.Properties["Matricula"].ToString());
-                var CargarJson = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.Integrantes>>(client.Execute(restRequest).Content);
+                var CargarJson = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.Integrantes>>((await client.ExecuteAsync(restRequest)).Content);
                 if (CargarJson.Count > 1)
                 {
                     int x = 0;
@@ -199,11 +207,11 @@ namespace ValvaFen.Vistas
 
                 if (value.Length > 1 && value[0].TrimEnd() != Xamarin.Forms.Application.Current.Properties["Matricula"].ToString())
                 {
-                    Xamarin.Forms.Application.Current.Properties["Matricula"] = value[0].TrimEnd();
+                    string matricula = value[0].TrimEnd();
                     string url1 = "https://services.campus.example/servicesapp/Servicios/GetDataAppAlumnoPost";
                     var keyValues = new List<KeyValuePair<string, string>>
                 {
-                new KeyValuePair<string, string>("m", Xamarin.Forms.Application.Current.Properties["Matricula"].ToString())
+                new KeyValuePair<string, string>("m", matricula)
                 };
                     var content = new FormUrlEncodedContent(keyValues);
                     var client = new HttpClient();

@@ -1,3 +1,4 @@
+using System.Net;
 using ValvaFen.Modelo;
 using ValvaFen.Vistas;
 using Xamarin.Forms;
@@ -61,7 +62,14 @@ namespace ValvaFen.Tests
         public void J06_PickingAFamilyMemberSwitchesTheSession()
         {
             using var sesion = Sesion.Entrar(Carla, "carla2025");
-            var pantalla = sesion.Ejecutar("set IntegrantesPicker 1", "tap credencialButton");
+            // The services can't be reached: the session stays Carla's.
+            var proxy = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy("http://localhost:9");
+            var caido = sesion.Ejecutar("set IntegrantesPicker 1");
+            HttpClient.DefaultProxy = proxy;
+            Assert.Contains("ALERT Advertencia: El servicio no se encuentra disponible", caido);
+            Assert.Equal(Carla, Application.Current.Properties["Matricula"]);
+            var pantalla = sesion.Ejecutar("set IntegrantesPicker 0", "set IntegrantesPicker 1", "tap credencialButton");
             Assert.Contains("Picker IntegrantesPicker: [20240101 - Carla Méndez Soto | 20240102 - Diego Méndez Soto] seleccionado 1", pantalla);
             Assert.Contains("Label MatriculaLabel: 20240102", pantalla);
             Assert.Contains("Image FotoImage: https://fotos.campus.example/20240102.jpg\n", pantalla);
