@@ -9,8 +9,8 @@ namespace ValvaFen.Vistas
     public partial class EventoAsistenciaPage : ContentPage
     {
         /// <summary>
-        /// Last location text read by GetCordenadasLocation. "0" means the read failed. It stays
-        /// null until the first read, and a null location leaves the earlier value in place.
+        /// Last location text read by GetCordenadasLocation. "0" means the read failed or gave no
+        /// location. It stays null until the first read.
         /// </summary>
         string coordenadas;
         public EventoAsistenciaPage()
@@ -51,8 +51,7 @@ namespace ValvaFen.Vistas
                         var client = new RestSharp.RestClient("https://eventos.example/servicios/GetEventoCarnet");
                         var request = new RestSharp.RestRequest();
                         request.AddParameter("Id", IdEvent);
-                        // Execute is synchronous, so the page waits on each of these calls.
-                        var response = client.Execute(request);
+                        var response = await client.ExecuteAsync(request);
                         // A null body makes the deserializer throw. An empty one gives null, so
                         // Count throws. Both end in the catch below.
                         var Listado = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Modelo.EventosCarnet>>(response.Content);
@@ -111,7 +110,7 @@ namespace ValvaFen.Vistas
                             if ((System.DateTime.Now >= DiaEvento && System.DateTime.Now <= DiaEventoFn) )
                             {
                                 //Obtener Asistencias Evento
-                                var AsistenciaEvento = GetAsistenciaEvento(IdEvent);
+                                var AsistenciaEvento = await GetAsistenciaEvento(IdEvent);
                                 // An existing attendance row sends the same post without the
                                 // check-in deadline test.
                                 if(AsistenciaEvento.Count>0)//Check Out
@@ -123,10 +122,15 @@ namespace ValvaFen.Vistas
                                     if (coordenadas != "0" && !string.IsNullOrEmpty(coordenadas))
                                     {
                                             //Check In
-                                            CheckEvento(IdEvent, Application.Current.Properties["Matricula"].ToString());
+                                            string Check = await CheckEvento(IdEvent, Application.Current.Properties["Matricula"].ToString());
+                                            if (Check != "")
+                                            {
+                                                await this.DisplayAlert("Advertencia", "No fue posible registrar la asistencia: " + Check, "OK");
+                                                return (Check);
+                                            }
                                             // Re-read so the labels show what the service stored
                                             // after the post.
-                                            AsistenciaEvento = GetAsistenciaEvento(IdEvent);
+                                            AsistenciaEvento = await GetAsistenciaEvento(IdEvent);
                                             if (AsistenciaEvento.Count > 0)
                                             {
                                                 EncabezadoLabel.Text = "Scan Code";
@@ -181,8 +185,13 @@ namespace ValvaFen.Vistas
                                         if (coordenadas != "0" && !string.IsNullOrEmpty(coordenadas))
                                         {
                                                 //Cambiar Check In
-                                                CheckEvento(IdEvent, Application.Current.Properties["Matricula"].ToString());
-                                                AsistenciaEvento = GetAsistenciaEvento(IdEvent);
+                                                string Check = await CheckEvento(IdEvent, Application.Current.Properties["Matricula"].ToString());
+                                                if (Check != "")
+                                                {
+                                                    await this.DisplayAlert("Advertencia", "No fue posible registrar la asistencia: " + Check, "OK");
+                                                    return (Check);
+                                                }
+                                                AsistenciaEvento = await GetAsistenciaEvento(IdEvent);
                                                 if (AsistenciaEvento.Count > 0)
                                                 {
                                                     EncabezadoLabel.Text = "Scan Code";
@@ -249,7 +258,7 @@ namespace ValvaFen.Vistas
         public void DisplayAsistencia()
         { }
         //Get Todas las Asitencias del Evento, validando la Matricula
-        public System.Collections.Generic.List<Modelo.AsistenciaEvento> GetAsistenciaEvento(string IdEvent)
+        public async Task<System.Collections.Generic.List<Modelo.AsistenciaEvento>> GetAsistenciaEvento(string IdEvent)
         {
             // Returns the attendance rows for this event filtered by the stored Matricula. There
             // is no catch here, so errors reach the caller. An empty body returns null.
@@ -257,19 +266,20 @@ namespace ValvaFen.Vistas
             var request = new RestSharp.RestRequest();
             request.AddParameter("Id", IdEvent);
             request.AddParameter("Id1", Application.Current.Properties["Matricula"].ToString());
-            var response = client.Execute(request);
+            var response = await client.ExecuteAsync(request);
             var Listado = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Modelo.AsistenciaEvento>>(response.Content);
             return (Listado);
         }
 
         //Check In Evento
-        public string CheckEvento(string IdEvento, string Matricula)
+        public async Task<string> CheckEvento(string IdEvento, string Matricula)
         {
             try
             {
                 // Posts the event, Matricula, device id and coordinates, sending "0" when there
-                // are none. Returns the body, or the exception text when a property such as
-                // "Dispositivo" is missing.
+                // are none. Returns "" once the service took the post, else why it failed: the
+                // request's error, an error status's body, or the exception text when a property
+                // such as "Dispositivo" is missing.
                 var client = new RestSharp.RestClient("https://eventos.example/servicios/EventoCheck");
                 var request = new RestSharp.RestRequest();
                 request.Method = RestSharp.Method.POST;
@@ -277,9 +287,9 @@ namespace ValvaFen.Vistas
                 request.AddParameter("Id1", Matricula);
                 request.AddParameter("Id2", Application.Current.Properties["Dispositivo"].ToString());
                 request.AddParameter("Id3", string.IsNullOrEmpty(coordenadas) ? "0" : coordenadas);
-                var response = client.Execute(request);
+                var response = await client.ExecuteAsync(request);
 
-                return ((response.Content));
+                return (response.IsSuccessful ? "" : response.ErrorMessage ?? response.Content);
             }
             catch (System.Exception ex)
             {
@@ -330,8 +340,9 @@ namespace ValvaFen.Vistas
                 coordenadas = "0";
                 await this.DisplayAlert("Advertencia", ex.Message, "OK");
             }
-            // Reached on failure or a null location. Callers read coordenadas rather than this
-            // value.
+            // Reached on failure or a null location, both "0". Callers read coordenadas rather
+            // than this value.
+            coordenadas = "0";
             return ("");
         }
 
@@ -343,21 +354,21 @@ namespace ValvaFen.Vistas
             {
                 var scanner = DependencyService.Get<Services.IQrScanService>();
                 // A full scan is run only to trigger the camera permission, and its result is
-                // discarded. The message appears whenever ScanAsync returns, and any exception is
-                // swallowed with no message.
+                // discarded. The message appears whenever ScanAsync returns, and an exception
+                // shows that the camera could not be used.
                 await scanner.ScanAsync();
                 await this.DisplayAlert("Información", "Permiso camara se ha otorgado", "OK");
             }
             catch
-            {  }
+            {
+                await this.DisplayAlert("Información", "No otorgo Permiso camara o no esta disponible", "OK");
+            }
         }
         //Permiso o verificacion de Gps
         private async void GpsImg_Clicked(object sender, System.EventArgs e)
         {
             try
             {
-                // Because coordenadas is shared, a null location here keeps an earlier good value
-                // and still shows the success message.
                 await GetCordenadasLocation();
                 if (coordenadas != "0" && !string.IsNullOrEmpty(coordenadas))
                 { 

@@ -208,6 +208,11 @@ namespace ValvaFen.Tests
             Assert.Contains("== NavigationPage > EventoAsistenciaPage", entrada);
             Assert.Contains("Label NombreEventoLabel: Evento:Exposición permanente", entrada);
             Assert.Contains("Label CheckOutLabel: CheckOut: Aún no se registra", entrada);
+            // A post that fails is said, and nothing is shown as registered.
+            var dispositivo = Application.Current.Properties["Dispositivo"];
+            Application.Current.Properties.Remove("Dispositivo");
+            Assert.Contains("ALERT Advertencia: No fue posible registrar la asistencia", sesion.Ejecutar("scan " + qr, "tap ScanButton"));
+            Application.Current.Properties["Dispositivo"] = dispositivo;
             var salida = sesion.Ejecutar("scan " + qr, "tap ScanButton");
             Assert.Matches(@"Label CheckOutLabel: CheckOut: \d\d/\d\d/\d{4} ", salida);
             Assert.Contains("ALERT Información: Permiso camara se ha otorgado", sesion.Ejecutar("tap CameraImg"));
