@@ -66,18 +66,24 @@ namespace ValvaFen.Vistas
 
         private async void CafeeButton_Clicked(object sender, EventArgs e)
         {
-            RestClient client = new RestClient("https://paginas.campus.example/servicesuniapp/servicios/GetUrlCafe");
-            RestRequest request = new RestRequest(Method.GET);
-            // Execute is synchronous, so the handler waits here before any await.
-            IRestResponse response = client.Execute(request);
-
-
-            // The body is read as a JSON string literal. A JSON null yields null, and no browser
-            // opens.
-            var url = JsonConvert.DeserializeObject<string>(response.Content);
-            if (url != null)
+            try
             {
-                await Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
+                RestClient client = new RestClient("https://paginas.campus.example/servicesuniapp/servicios/GetUrlCafe");
+                RestRequest request = new RestRequest(Method.GET);
+                IRestResponse response = await client.ExecuteAsync(request);
+
+
+                // The body is read as a JSON string literal. A JSON null yields null, and no browser
+                // opens. A body that is not JSON, or an address that is not one, ends in the alert.
+                var url = JsonConvert.DeserializeObject<string>(response.Content);
+                if (url != null)
+                {
+                    await Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Información", ex.Message, "Ok");
             }
         }
     }

@@ -41,7 +41,7 @@ namespace ValvaFen.Vistas
                     var client = new RestClient("https://pages.university.example/campusservices/servicios/GetUrlDiagnostico");
                     var request = new RestRequest(Method.GET);
                     //ejecutar
-                    IRestResponse response = client.Execute(request);
+                    IRestResponse response = await client.ExecuteAsync(request);
                     // The service body is a JSON string literal holding the URL; a JSON null skips
                     // opening the browser.
                     string respuesta = JsonConvert.DeserializeObject<string>(response.Content);
@@ -67,14 +67,21 @@ namespace ValvaFen.Vistas
 
         private async void ProcoloButton_Clicked(object sender, EventArgs e)
         {
-            var client = new RestClient("https://pages.university.example/campusservices/servicios/GetUrlProtocolo");
-            var request = new RestRequest(Method.GET);
-            //ejecutar
-            IRestResponse response = client.Execute(request);
-            string respuesta = JsonConvert.DeserializeObject<string>(response.Content);
-            if (respuesta != null)
+            try
             {
-                await Xamarin.Essentials.Browser.OpenAsync(new Uri(respuesta), BrowserLaunchMode.SystemPreferred);
+                var client = new RestClient("https://pages.university.example/campusservices/servicios/GetUrlProtocolo");
+                var request = new RestRequest(Method.GET);
+                //ejecutar
+                IRestResponse response = await client.ExecuteAsync(request);
+                string respuesta = JsonConvert.DeserializeObject<string>(response.Content);
+                if (respuesta != null)
+                {
+                    await Xamarin.Essentials.Browser.OpenAsync(new Uri(respuesta), BrowserLaunchMode.SystemPreferred);
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Información", ex.Message, "Ok");
             }
         }
     }
