@@ -15,14 +15,14 @@ namespace ValvaFen.Vistas
         {
             InitializeComponent();
         }
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             // Runs on every appearance, so the list is fetched again each time the page is shown.
-            ListUniClubs.ItemsSource = GetClubs();
+            ListUniClubs.ItemsSource = await GetClubs();
 
             base.OnAppearing();
         }
-        List<ClubsList> GetClubs()
+        async System.Threading.Tasks.Task<List<ClubsList>> GetClubs()
         {
             try
             {
@@ -31,7 +31,7 @@ namespace ValvaFen.Vistas
                 var client = new RestClient("https://services.example/servicesuni/servicios/GetUniClubs");
                 
                 var request = new RestRequest(Method.GET);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 // An empty or non-JSON body makes this throw or return null, so both end in the
                 // catch below and show the "service unavailable" row.
                 List<ValvaFen.Modelo.Clubs> ClubS = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.Clubs>>(response.Content);
@@ -77,7 +77,7 @@ namespace ValvaFen.Vistas
             }
         }
 
-        public string InscripcionUniClub(string IdClub)
+        public async System.Threading.Tasks.Task<string> InscripcionUniClub(string IdClub)
         {
             try
             {
@@ -90,9 +90,10 @@ namespace ValvaFen.Vistas
                 // and its message is returned below as the reply text.
                 request.AddParameter("Id1", Application.Current.Properties["Matricula"].ToString());
 
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
-                return response.Content;
+                // A request that failed or an error status gives the same notice as the caller's.
+                return response.IsSuccessful ? response.Content : "De momento el servicio no esta disponible! " + response.ErrorMessage;
             }
             catch (Exception e) 
             {
@@ -124,7 +125,7 @@ namespace ValvaFen.Vistas
             }
         }
 
-        void RegistrarButton_Clicked(object sender, EventArgs e)
+        async void RegistrarButton_Clicked(object sender, EventArgs e)
         {
             try
             {
@@ -132,7 +133,7 @@ namespace ValvaFen.Vistas
                 loader.IsVisible = true;
                 var IdClub = ((Button)sender).CommandParameter;
 
-                string resp = this.InscripcionUniClub(IdClub.ToString());
+                string resp = await this.InscripcionUniClub(IdClub.ToString());
                 loader.IsRunning = false;
                 loader.IsVisible = false;
                 // Only an exact "OK" body counts as success; any other body is shown to the

@@ -22,17 +22,17 @@ namespace ValvaFen.Vistas
             
             IdTipoEvento = Id;
         }
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             // This runs on every appearance, so the list is fetched again each time the page is
             // shown.
-            var list = GetEventos();
+            var list = await GetEventos();
             ListEventos.ItemsSource = list;
 
             base.OnAppearing();
         }
 
-        private List<EventosList> GetEventos()
+        private async System.Threading.Tasks.Task<List<EventosList>> GetEventos()
         {
             try
             {
@@ -41,14 +41,14 @@ namespace ValvaFen.Vistas
                 var client = new RestClient("https://events.example/services/servicios/GetEventosCarnet"); // GET
                 var request = new RestRequest(Method.GET);
 
-                // Execute blocks until the response arrives. Empty or null content leaves nothing
-                // usable to count, so it throws and lands in the catch.
-                var listeventos = JsonConvert.DeserializeObject<List<EventosCarnet>>(client.Execute(request).Content);
+                // Empty or null content leaves nothing usable to count, so it throws and lands in
+                // the catch.
+                var listeventos = JsonConvert.DeserializeObject<List<EventosCarnet>>((await client.ExecuteAsync(request)).Content);
 
 
-                // The count covers all events before filtering. A response with events but none of
-                // this type therefore gives an empty list rather than the no-events message.
-                if (listeventos.Count > 0)
+                // Only events of this page's type count, so a response with none of them gives the
+                // no-events message.
+                if (listeventos.Where(x => x.IdTipoEvento == IdTipoEvento).Count() > 0)
                 {
                     string mestmp = "";
                     int i = 0;

@@ -23,7 +23,7 @@ namespace ValvaFen.Vistas
             // returns.
             GetIdiomaEstatus();
         }
-        private void GetIdiomaEstatus()
+        private async void GetIdiomaEstatus()
         {
             try
             {
@@ -34,8 +34,7 @@ namespace ValvaFen.Vistas
                 request.AddParameter("M", Application.Current.Properties["Matricula"].ToString());
                 request.AddParameter("IdC", Application.Current.Properties["IdCiclo"].ToString());
                 request.AddParameter("IdCa", Application.Current.Properties["IdCarrera"].ToString());
-                // Execute blocks until the reply arrives, so OnAppearing waits on the network.
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 var content = response.Content;
                 List<IdiomaEstatus> data = JsonConvert.DeserializeObject<List<IdiomaEstatus>>(content);
 
@@ -73,13 +72,12 @@ namespace ValvaFen.Vistas
                 }
                 else
                 {
-                    HorarioList listapl = new HorarioList();
-                    listapl.HorarioText = "\n\n¡No se ha asignado horario para el día indicado!";
+                    EstatusLabel.Text = "¡No se ha asignado estatus de idiomas!";
                 }
             }
             catch
             {
-
+                await DisplayAlert("Información", "¡De momento el servicio no esta disponible!", "Ok");
             }
         }
         private void HomeButton_Clicked(object sender, EventArgs e)

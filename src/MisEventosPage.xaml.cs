@@ -16,15 +16,15 @@ namespace ValvaFen.Vistas
             InitializeComponent();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             // Runs on every appearance, so the list is fetched again each time the page is shown.
-            List<EventosList> l = GetEventos();
+            List<EventosList> l = await GetEventos();
             ListMisEventos.ItemsSource = l;
             base.OnAppearing();
         }
 
-        List<EventosList> GetEventos()
+        async System.Threading.Tasks.Task<List<EventosList>> GetEventos()
         {
             try
             {
@@ -36,7 +36,7 @@ namespace ValvaFen.Vistas
                 request.AddParameter("Id", Xamarin.Forms.Application.Current.Properties["Matricula"].ToString());
                 request.AddParameter("Id1", Xamarin.Forms.Application.Current.Properties["IdCiclo"].ToString());
                 request.AddParameter("Id2", Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString());
-                IRestResponse response = cliente.Execute(request);
+                IRestResponse response = await cliente.ExecuteAsync(request);
                 var content = response.Content;
                 var eventos = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EventosCarnet>>(content);
 
