@@ -16,9 +16,9 @@ namespace ValvaFen.Vistas
             InitializeComponent();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
-            var lista = GetCalendario();
+            var lista = await GetCalendario();
             ListaCalendario.ItemsSource = lista;
             base.OnAppearing();
 
@@ -28,7 +28,7 @@ namespace ValvaFen.Vistas
             Application.Current.MainPage = new MenuServicios();
         }
 
-        private List<CalendarioList> GetCalendario()
+        private async System.Threading.Tasks.Task<List<CalendarioList>> GetCalendario()
         {
 
             try
@@ -37,10 +37,9 @@ namespace ValvaFen.Vistas
                 var client = new RestClient("https://paginas.campus.example/servicesuni/servicios/GetCalendario");
 
                 var request = new RestRequest(Method.GET);
-                // This blocking call runs from OnAppearing on the UI thread, so the page waits for
-                // the service. Any exception up to the return, including a body that does not
-                // deserialize to a list, shows the unavailable message.
-                IRestResponse response = client.Execute(request);
+                // Any exception up to the return, including a body that does not deserialize to a
+                // list, shows the unavailable message.
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 var data = JsonConvert.DeserializeObject<List<Calendario>>(response.Content);
                 List<CalendarioList> lista = new List<CalendarioList>();

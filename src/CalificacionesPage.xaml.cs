@@ -20,10 +20,10 @@ namespace ValvaFen.Vistas
 		{
 			Application.Current.MainPage = new MenuAcademico();
 		}
-		void Parcial1Button_Clicked(object sender, EventArgs e)
+		async void Parcial1Button_Clicked(object sender, EventArgs e)
 		{
 
-			List<CalificacionList> Asignatura = GetCalificacion("P1");
+			List<CalificacionList> Asignatura = await GetCalificacion("P1");
 			ListaCalificaciones.ItemsSource = Asignatura;
 
 			// Only the chosen button shows its "2" image, so every handler also resets the other
@@ -34,9 +34,9 @@ namespace ValvaFen.Vistas
 			CalificacionFinalButton.Source = "cfinal.png";
 
 		}
-		void Parcial2Button_Clicked(object sender, EventArgs e)
+		async void Parcial2Button_Clicked(object sender, EventArgs e)
 		{
-			List<CalificacionList> Asignatura = GetCalificacion("P2");
+			List<CalificacionList> Asignatura = await GetCalificacion("P2");
 			ListaCalificaciones.ItemsSource = Asignatura;
 
 			Parcial1Button.Source = "parcialuno.png";
@@ -44,9 +44,9 @@ namespace ValvaFen.Vistas
 			Parcial3Button.Source = "parcialtres.png";
 			CalificacionFinalButton.Source = "cfinal.png";
 		}
-		void Parcial3Button_Clicked(object sender, EventArgs e)
+		async void Parcial3Button_Clicked(object sender, EventArgs e)
 		{
-			List<CalificacionList> Asignatura = GetCalificacion("P3");
+			List<CalificacionList> Asignatura = await GetCalificacion("P3");
 			ListaCalificaciones.ItemsSource = Asignatura;
 
 			Parcial1Button.Source = "parcialuno.png";
@@ -54,9 +54,9 @@ namespace ValvaFen.Vistas
 			Parcial3Button.Source = "parcialtres2.png";
 			CalificacionFinalButton.Source = "cfinal.png";
 		}
-		void CalificacionFinalButton_Clicked(object sender, EventArgs e)
+		async void CalificacionFinalButton_Clicked(object sender, EventArgs e)
 		{
-			List<CalificacionList> Asignatura = GetCalificacion("CF");
+			List<CalificacionList> Asignatura = await GetCalificacion("CF");
 			ListaCalificaciones.ItemsSource = Asignatura;
 
 			Parcial1Button.Source = "parcialuno.png";
@@ -68,7 +68,7 @@ namespace ValvaFen.Vistas
 		/// Periodo is "P1", "P2", "P3" or "CF". The result always has at least one row, so the list
 		/// is never blank.
 		/// </summary>
-		List<CalificacionList> GetCalificacion(string Periodo)
+		async System.Threading.Tasks.Task<List<CalificacionList>> GetCalificacion(string Periodo)
 		{
 			List<CalificacionList> Resultado = new List<CalificacionList>();
 			try
@@ -83,7 +83,7 @@ namespace ValvaFen.Vistas
 				request.AddParameter("IdCa", Application.Current.Properties["IdCarrera"].ToString());
 				request.AddParameter("P", Periodo);
 
-				var response = client.Execute(request);
+				var response = await client.ExecuteAsync(request);
 
 				var content = response.Content;
 

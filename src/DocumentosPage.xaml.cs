@@ -23,14 +23,14 @@ namespace ValvaFen.Vistas
             // Replaces the main page instead of pushing, so no back stack is kept.
             Application.Current.MainPage = new MenuAcademico();
         }
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             // Runs on every appearance, refetching the list each time.
-            var Documento = GetDocumentos();
+            var Documento = await GetDocumentos();
             ListaDocumentos.ItemsSource = Documento;
             base.OnAppearing();
         }
-        private List<DocumentoList> GetDocumentos()
+        private async System.Threading.Tasks.Task<List<DocumentoList>> GetDocumentos()
         {
             var datosservicios = new List<DocumentoList>();
             try
@@ -39,7 +39,7 @@ namespace ValvaFen.Vistas
                 var Solicitud = new RestRequest(Method.GET);
                 Solicitud.AddParameter("IdC", Application.Current.Properties["IdCarrera"].ToString());
                 Solicitud.AddParameter("m", Application.Current.Properties["Matricula"].ToString());
-                var consulta = Cliente.Execute(Solicitud);
+                var consulta = await Cliente.ExecuteAsync(Solicitud);
                 string prueba = String.Empty;
 
                 List<Documento> posicionl = JsonConvert.DeserializeObject<List<Documento>>(consulta.Content);

@@ -22,7 +22,7 @@ namespace ValvaFen.Vistas
             InitializeComponent();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             if (!ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Tls12))
             {
@@ -31,7 +31,7 @@ namespace ValvaFen.Vistas
             }
 
             // The statement is fetched again each time the page appears.
-            List<EstadoCuentaList> lista = this.GetEstadoCuenta();
+            List<EstadoCuentaList> lista = await this.GetEstadoCuenta();
             ListaEstadoCuenta.ItemsSource = lista;
             base.OnAppearing();
         }
@@ -42,7 +42,7 @@ namespace ValvaFen.Vistas
         }
 
 
-        private List<EstadoCuentaList> GetEstadoCuenta()
+        private async System.Threading.Tasks.Task<List<EstadoCuentaList>> GetEstadoCuenta()
         {
             List<EstadoCuentaList> Registros = new List<EstadoCuentaList>();
             try
@@ -50,7 +50,7 @@ namespace ValvaFen.Vistas
                 var client = new RestClient("https://paginas.example/serviciosuni/servicios/GetEstadoCuenta");
                 var request = new RestRequest(Method.GET);
                 request.AddParameter("m", Application.Current.Properties["Matricula"].ToString());
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 int i = 1;
                 List<EstadoCuenta> dFacturaP = JsonConvert.DeserializeObject<List<EstadoCuenta>>(response.Content);
                 var culture = new CultureInfo("es-Mx");

@@ -17,15 +17,15 @@ namespace ValvaFen.Vistas
         }
 
         /// <summary>
-        /// The list is fetched again, synchronously, each time the page appears.
+        /// The list is fetched again each time the page appears.
         /// </summary>
-        protected override void OnAppearing() {
-            List<EventosList> source = GetEventos();
+        protected override async void OnAppearing() {
+            List<EventosList> source = await GetEventos();
             ListEventosSalud.ItemsSource = source;
             base.OnAppearing();
         }
 
-        private List<EventosList> GetEventos()
+        private async System.Threading.Tasks.Task<List<EventosList>> GetEventos()
         {
             try
             {
@@ -34,7 +34,7 @@ namespace ValvaFen.Vistas
                 RestRequest request = new RestRequest();
                 // Any failure here, whether a network error, invalid JSON or a null result, ends
                 // in the catch and is shown as one "service unavailable" row.
-                List<EventosCarnet> eventosCarnet = JsonConvert.DeserializeObject<List<EventosCarnet>>(restClient.Execute(request).Content);
+                List<EventosCarnet> eventosCarnet = JsonConvert.DeserializeObject<List<EventosCarnet>>((await restClient.ExecuteAsync(request)).Content);
                 // Only events whose IdTipoEvento is "581" are listed. If none match, a single
                 // placeholder row is returned instead of an empty list.
                 if (eventosCarnet.Where((EventosCarnet x) => x.IdTipoEvento == "581").Count() > 0)

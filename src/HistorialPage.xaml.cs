@@ -23,14 +23,14 @@ namespace ValvaFen.Vistas
 
         }
          
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
-             List<CalificacionList> resultado=GetHistorial("1");
+             List<CalificacionList> resultado=await GetHistorial("1");
             ListaHistorial.ItemsSource=resultado;
             Semestre.Text="Semestre: 1";
             base.OnAppearing();
         }
-        private List<CalificacionList> GetHistorial(string contador)
+        private async System.Threading.Tasks.Task<List<CalificacionList>> GetHistorial(string contador)
         {
             List<CalificacionList> lista=new List<CalificacionList>();
             // The method never throws and always returns at least one row, so the ListView is
@@ -47,7 +47,7 @@ namespace ValvaFen.Vistas
                 request.AddParameter("IdCa",Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString());
                 request.AddParameter("S",contador);
             
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 // Empty content deserializes to null, so the Count check throws and the catch
                 // shows the service message; malformed JSON also lands there.
                 List<Calificacion> calificaciones= JsonConvert.DeserializeObject<List<Calificacion>>(response.Content);
@@ -86,11 +86,11 @@ namespace ValvaFen.Vistas
 
         }
 
-        private void Stepper_ValueChanged(object sender, ValueChangedEventArgs e)
+        private async void Stepper_ValueChanged(object sender, ValueChangedEventArgs e)
         {
             // The value is a double kept between 1 and 13 by the XAML; 3.0 becomes "3" for the S
             // parameter.
-            List<CalificacionList> resultado = GetHistorial(SemestreStep.Value.ToString());
+            List<CalificacionList> resultado = await GetHistorial(SemestreStep.Value.ToString());
             ListaHistorial.ItemsSource=resultado;
             Semestre.Text="Semestre: "+SemestreStep.Value.ToString();
             

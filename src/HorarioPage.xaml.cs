@@ -21,19 +21,19 @@ namespace ValvaFen.Vistas
         /// Every time the page appears, the list reloads with Monday. This matches the lunitem2.png
         /// source set on LunesButton in the XAML.
         /// </summary>
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             //Retorna la lista de horarios del día lunes
-            List<HorarioList> horarios = GetHorarios(1);
+            List<HorarioList> horarios = await GetHorarios(1);
             //Asigna la lista horarios al origen de datos que devuelve los horarios al control ListaHorarios 
             ListaHorarios.ItemsSource = horarios;
             //Se ejecuta el evento OnAppearing
             base.OnAppearing();
         }
-        private void LunesButton_Clicked(object sender, EventArgs e)
+        private async void LunesButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del lunes
-            List<HorarioList> horarios = GetHorarios(1);
+            List<HorarioList> horarios = await GetHorarios(1);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //Cambio de imágenes
@@ -47,10 +47,10 @@ namespace ValvaFen.Vistas
             SabadoButton.Source = "sabitem.png";
         }
 
-        private void MartesButton_Clicked(object sender, EventArgs e)
+        private async void MartesButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del martes
-            List<HorarioList> horarios = GetHorarios(2);
+            List<HorarioList> horarios = await GetHorarios(2);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //cambio de imágenes
@@ -63,10 +63,10 @@ namespace ValvaFen.Vistas
 
         }
 
-        private void MiercolesButton_Clicked(object sender, EventArgs e)
+        private async void MiercolesButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del micróles
-            List<HorarioList> horarios = GetHorarios(3);
+            List<HorarioList> horarios = await GetHorarios(3);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //cambio de imágenes
@@ -78,10 +78,10 @@ namespace ValvaFen.Vistas
             SabadoButton.Source = "sabitem.png";
         }
 
-        private void JuevesButton_Clicked(object sender, EventArgs e)
+        private async void JuevesButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del jueves
-            List<HorarioList> horarios = GetHorarios(4);
+            List<HorarioList> horarios = await GetHorarios(4);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //cambio de imágenes
@@ -93,10 +93,10 @@ namespace ValvaFen.Vistas
             SabadoButton.Source = "sabitem.png";
         }
 
-        private void ViernesButton_Clicked(object sender, EventArgs e)
+        private async void ViernesButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del día viernes
-            List<HorarioList> horarios = GetHorarios(5);
+            List<HorarioList> horarios = await GetHorarios(5);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //Cambio de imágenes
@@ -108,10 +108,10 @@ namespace ValvaFen.Vistas
             SabadoButton.Source = "sabitem.png";
         }
 
-        private void SabadoButton_Clicked(object sender, EventArgs e)
+        private async void SabadoButton_Clicked(object sender, EventArgs e)
         {
             //Retorna la lista de horarios del día sábado
-            List<HorarioList> horarios = GetHorarios(6);
+            List<HorarioList> horarios = await GetHorarios(6);
             //Asigna la lista al origen de datos del control ListaHorarios
             ListaHorarios.ItemsSource = horarios;
             //Cambio de imágenes
@@ -133,7 +133,7 @@ namespace ValvaFen.Vistas
         /// Always returns a non-empty list: the day's classes, one "no timetable" row, or one
         /// "unavailable" row. dia runs from 1 (Monday) to 6 (Saturday).
         /// </summary>
-        private List<HorarioList> GetHorarios(int dia)
+        private async System.Threading.Tasks.Task<List<HorarioList>> GetHorarios(int dia)
         {
             //Instancia de la lista de horarios
             List<HorarioList> horario = new List<HorarioList>();
@@ -160,7 +160,7 @@ namespace ValvaFen.Vistas
                 Solicitud.AddParameter("D", dia.ToString());
 
                 //Instancia de la lista que contiene los horarios
-                List<Horario> horarios = JsonConvert.DeserializeObject<List<Horario>>(Cliente.Execute(Solicitud).Content);
+                List<Horario> horarios = JsonConvert.DeserializeObject<List<Horario>>((await Cliente.ExecuteAsync(Solicitud)).Content);
 
                 HorarioList itemHorario;
 

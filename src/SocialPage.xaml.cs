@@ -19,11 +19,11 @@ namespace ValvaFen.Vistas
         }
 
         /// <summary>
-        /// The list is fetched again, synchronously, each time the page appears.
+        /// The list is fetched again each time the page appears.
         /// </summary>
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
-            var eventoslist = GetEventos();
+            var eventoslist = await GetEventos();
             ListEventos.ItemsSource = eventoslist;
             base.OnAppearing();
         }
@@ -32,7 +32,7 @@ namespace ValvaFen.Vistas
         /// Never throws. Any failure, including a null or empty response, returns one row that
         /// holds only a message. An empty result returns a different single message.
         /// </summary>
-        List<EventosList> GetEventos()
+        async System.Threading.Tasks.Task<List<EventosList>> GetEventos()
         {
             try
             {
@@ -40,7 +40,7 @@ namespace ValvaFen.Vistas
 
                 var client = new RestClient("https://services.example/servicios/GetEventosCarnet");
                 var request = new RestRequest();
-                string jsonEventos = client.Execute(request).Content;
+                string jsonEventos = (await client.ExecuteAsync(request)).Content;
 
                 // A null response body throws here. An empty one yields null, so the following
                 // Where throws. Both cases end in the catch block.

@@ -14,14 +14,14 @@ namespace ValvaFen.Vistas
 
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
-            List<Modelo.Universal> UNIVERSALES = GetUniversal();
+            List<Modelo.Universal> UNIVERSALES = await GetUniversal();
             ListUniversal.ItemsSource = UNIVERSALES;
             base.OnAppearing();
         }
 
-        private List<Modelo.Universal> GetUniversal()
+        private async System.Threading.Tasks.Task<List<Modelo.Universal>> GetUniversal()
         {
 
             try
@@ -31,7 +31,7 @@ namespace ValvaFen.Vistas
                 // A missing "Matricula" key also throws into the catch.
                 request.AddParameter("Id", App.Current.Properties["Matricula"].ToString());
 
-                var Universales = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Modelo.Universal>>(client.Execute(request).Content);
+                var Universales = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Modelo.Universal>>((await client.ExecuteAsync(request)).Content);
 
                 // A null result, e.g. from empty content, throws here and lands in the catch,
                 // giving the same notice.
