@@ -121,8 +121,8 @@ namespace ValvaFen.Vistas
                 {
                     List<VwDatoAdicionalXml> DatosAdicionales = new List<VwDatoAdicionalXml>();
                     VwDatoAdicionalXml DatoAdicional = new VwDatoAdicionalXml();
-                    DatoAdicional.Etiqueta = valores[3].ToString();
-                    DatoAdicional.Valor = valores[0].ToString() + "-" + valores[1].ToString();
+                    DatoAdicional.Etiqueta = valores[3];
+                    DatoAdicional.Valor = valores[0] + "-" + valores[1];
                     DatosAdicionales.Add(DatoAdicional);
                     string xml = ServicioPagosWeb.GetXMLWebPaySantander(valores[0], valores[1], vencimiento, Application.Current.Properties["Matricula"]?.ToString() + "@universidad.example", DatosAdicionales);
                     // The payment service reports failure with a string that starts with "ERROR".

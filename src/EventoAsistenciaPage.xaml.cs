@@ -64,7 +64,7 @@ namespace ValvaFen.Vistas
 
                            
                            
-                            System.DateTime HoraIn, HoraFn, CheckIn, CheckOut,CheckInMod=System.DateTime.Parse("01/01/1900"); ;
+                            System.DateTime HoraIn, HoraFn, CheckIn, CheckOut,CheckInMod=System.DateTime.Parse("01/01/1900");
                             string EventoContinuo=string.Empty;
                             System.Globalization.CultureInfo Culture = new System.Globalization.CultureInfo("es-Mx");
 
@@ -134,7 +134,6 @@ namespace ValvaFen.Vistas
                                             if (AsistenciaEvento.Count > 0)
                                             {
                                                 EncabezadoLabel.Text = "Scan Code";
-                                                string Estatus = string.Empty;
                                                 // With several rows, the labels end up showing the
                                                 // last one.
                                                 foreach (var RespAsistencia in AsistenciaEvento)
@@ -195,7 +194,6 @@ namespace ValvaFen.Vistas
                                                 if (AsistenciaEvento.Count > 0)
                                                 {
                                                     EncabezadoLabel.Text = "Scan Code";
-                                                    string Estatus = string.Empty;
                                                     foreach (var RespAsistencia in AsistenciaEvento)
                                                     {
                                                         NombreEventoLabel.Text = "Evento:" + RespAsistencia.NombreEvento;
@@ -307,36 +305,32 @@ namespace ValvaFen.Vistas
                 {
                     // Formatted with the current culture, for example "Latitude: 19.43, Longitude:
                     // -99.13, Altitude: 2240". A null altitude prints as empty.
-                    coordenadas = string.Format($"Latitude: {location.Latitude}, Longitude: {location.Longitude}, Altitude: {location.Altitude}");
+                    coordenadas = $"Latitude: {location.Latitude}, Longitude: {location.Longitude}, Altitude: {location.Altitude}";
                     return (coordenadas);
                 }
             }
-            catch (FeatureNotSupportedException fnsEx)
+            catch (FeatureNotSupportedException)
             {
                 // Handle not supported on device exception
-                string Error = fnsEx.Message;
                 // Callers test coordenadas for "0" instead of the return value.
                 coordenadas = "0";
                 await this.DisplayAlert("Advertencia", "El Gps del dispositivo presenta problemas:", "OK");
             }
-            catch (FeatureNotEnabledException fneEx)
+            catch (FeatureNotEnabledException)
             {
                 // Handle not enabled on device exception
-                string Error = fneEx.Message;
                 coordenadas = "0";
                 await this.DisplayAlert("Advertencia", "El Gps del dispositivo no esta habilitado:", "OK");
             }
-            catch (PermissionException pEx)
+            catch (PermissionException)
             {
                 // Handle permission exception
-                string Error = pEx.Message;
                 coordenadas = "0";
                 await this.DisplayAlert("Advertencia", "No ha otorgado permisos para que la app acceda a la plataforma:", "OK");
             }
             catch (System.Exception ex)
             {
                 // Unable to get location
-                string Error = ex.Message;
                 coordenadas = "0";
                 await this.DisplayAlert("Advertencia", ex.Message, "OK");
             }

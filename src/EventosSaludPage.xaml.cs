@@ -37,82 +37,80 @@ namespace ValvaFen.Vistas
                 List<EventosCarnet> eventosCarnet = JsonConvert.DeserializeObject<List<EventosCarnet>>((await restClient.ExecuteAsync(request)).Content);
                 // Only events whose IdTipoEvento is "581" are listed. If none match, a single
                 // placeholder row is returned instead of an empty list.
-                if (eventosCarnet.Where((EventosCarnet x) => x.IdTipoEvento == "581").Count() > 0)
+                if (eventosCarnet.Where(x => x.IdTipoEvento == "581").Count() > 0)
                 {
                     string text = "";
                     int num = 0;
+                    foreach (EventosCarnet item in eventosCarnet.Where(x => x.IdTipoEvento == "581"))
                     {
-                        foreach (EventosCarnet item in eventosCarnet.Where((EventosCarnet x) => x.IdTipoEvento == "581"))
+                        EventosList eventosList = new EventosList();
+                        // Rows are grouped by comparing each event's Mes with the previous
+                        // one, so the service must return events ordered by month. The first
+                        // event and each change of month get a coloured header with the month
+                        // name. Later events in the same month show "-" on a transparent band.
+                        // Example: Mes values A, A, B give headers "A", "-", "B".
+                        if (num == 0)
                         {
-                            EventosList eventosList = new EventosList();
-                            // Rows are grouped by comparing each event's Mes with the previous
-                            // one, so the service must return events ordered by month. The first
-                            // event and each change of month get a coloured header with the month
-                            // name. Later events in the same month show "-" on a transparent band.
-                            // Example: Mes values A, A, B give headers "A", "-", "B".
-                            if (num == 0)
+                            eventosList.Color = "#34495e";
+                            eventosList.MesTxt = item.Mes;
+                            eventosList.EventoDia = item.Dia;
+                            eventosList.NombreEvento = item.Evento;
+                            eventosList.HorarioEvento = item.Detalle;
+                            eventosList.DescripcionText = item.Descripcion;
+                            if (!string.IsNullOrEmpty(item.UrlDocumento))
                             {
-                                eventosList.Color = "#34495e";
-                                eventosList.MesTxt = item.Mes;
-                                eventosList.EventoDia = item.Dia;
-                                eventosList.NombreEvento = item.Evento;
-                                eventosList.HorarioEvento = item.Detalle;
-                                eventosList.DescripcionText = item.Descripcion;
-                                if (!string.IsNullOrEmpty(item.UrlDocumento))
-                                {
-                                    eventosList.IsEnlace = true;
-                                    eventosList.Url = item.UrlDocumento;
-                                }
-                                else
-                                {
-                                    eventosList.IsEnlace = false;
-                                }
-                                text = item.Mes;
-                            }
-                            else if (text == item.Mes)
-                            {
-                                eventosList.Color = "Transparent";
-                                eventosList.MesTxt = "-";
-                                eventosList.EventoDia = item.Dia;
-                                eventosList.NombreEvento = item.Evento;
-                                eventosList.HorarioEvento = item.Detalle;
-                                eventosList.DescripcionText = item.Descripcion;
-                                if (!string.IsNullOrEmpty(item.UrlDocumento))
-                                {
-                                    eventosList.IsEnlace = true;
-                                    eventosList.Url = item.UrlDocumento;
-                                }
-                                else
-                                {
-                                    eventosList.IsEnlace = false;
-                                }
-                                text = item.Mes;
+                                eventosList.IsEnlace = true;
+                                eventosList.Url = item.UrlDocumento;
                             }
                             else
                             {
-                                eventosList.Color = "#34495e";
-                                eventosList.MesTxt = item.Mes;
-                                eventosList.EventoDia = item.Dia;
-                                eventosList.NombreEvento = item.Evento;
-                                eventosList.HorarioEvento = item.Detalle;
-                                eventosList.DescripcionText = item.Descripcion;
-                                if (!string.IsNullOrEmpty(item.UrlDocumento))
-                                {
-                                    eventosList.IsEnlace = true;
-                                    eventosList.Url = item.UrlDocumento;
-                                }
-                                else
-                                {
-                                    eventosList.IsEnlace = false;
-                                }
-                                text = item.Mes;
+                                eventosList.IsEnlace = false;
                             }
                             text = item.Mes;
-                            num++;
-                            list.Add(eventosList);
                         }
-                        return list;
+                        else if (text == item.Mes)
+                        {
+                            eventosList.Color = "Transparent";
+                            eventosList.MesTxt = "-";
+                            eventosList.EventoDia = item.Dia;
+                            eventosList.NombreEvento = item.Evento;
+                            eventosList.HorarioEvento = item.Detalle;
+                            eventosList.DescripcionText = item.Descripcion;
+                            if (!string.IsNullOrEmpty(item.UrlDocumento))
+                            {
+                                eventosList.IsEnlace = true;
+                                eventosList.Url = item.UrlDocumento;
+                            }
+                            else
+                            {
+                                eventosList.IsEnlace = false;
+                            }
+                            text = item.Mes;
+                        }
+                        else
+                        {
+                            eventosList.Color = "#34495e";
+                            eventosList.MesTxt = item.Mes;
+                            eventosList.EventoDia = item.Dia;
+                            eventosList.NombreEvento = item.Evento;
+                            eventosList.HorarioEvento = item.Detalle;
+                            eventosList.DescripcionText = item.Descripcion;
+                            if (!string.IsNullOrEmpty(item.UrlDocumento))
+                            {
+                                eventosList.IsEnlace = true;
+                                eventosList.Url = item.UrlDocumento;
+                            }
+                            else
+                            {
+                                eventosList.IsEnlace = false;
+                            }
+                            text = item.Mes;
+                        }
+                        text = item.Mes;
+                        num++;
+                        list.Add(eventosList);
                     }
+                    return list;
                 }
                 // The placeholder sets only DescripcionText, so IsEnlace stays false and the link
                 // button stays hidden.

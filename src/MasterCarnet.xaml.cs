@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ValvaFen.Vistas;
-
 namespace ValvaFen.Vistas
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -50,10 +48,7 @@ namespace ValvaFen.Vistas
         {
             // Sets a starting Detail before the list is filled. A MasterDetailPage needs both
             // Master and Detail set before it is shown.
-            Detail = new NavigationPage(new Carnet
-            {
-
-            });
+            Detail = new NavigationPage(new Carnet());
             // Every section page is constructed here, up front, when the menu is built, not when
             // an entry is tapped.
             List<Menu> list = new List<Menu>()

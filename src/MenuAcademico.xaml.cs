@@ -61,7 +61,8 @@ namespace ValvaFen.Vistas
             var navigationPage = new NavigationPage(new MenuAcademico());
             Application.Current.MainPage = navigationPage;
             await navigationPage.PushAsync(new DocumentosPage());
-        }        private async void EstatusinglesButton_Clicked(object sender, EventArgs e)
+        }
+        private async void EstatusinglesButton_Clicked(object sender, EventArgs e)
         {
             var navigationPage = new NavigationPage(new MenuAcademico());
             Application.Current.MainPage = navigationPage;

@@ -70,12 +70,10 @@ namespace ValvaFen.Vistas
             if (Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString() == "4" || Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString() == "7" || Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString() == "58")
             {
                 Navigation.PushModalAsync(new CredenciaUISTab());
-                NavigationPage x = new NavigationPage(new MenuPage());
             }
             else
             {
                 Navigation.PushModalAsync(new CredencialPage());
-                NavigationPage x = new NavigationPage(new MenuPage());
             }                    
             loader.IsRunning = false;
             loader.IsVisible = false;
@@ -217,10 +215,7 @@ namespace ValvaFen.Vistas
                     var client = new HttpClient();
 
                     client.DefaultRequestHeaders.Add("Accept", "application/json");
-                    var cts = new System.Threading.CancellationTokenSource();
                     var response = await client.PostAsync(url1, content);
-
-                    var datacode = Convert.ToInt32(response.StatusCode);
 
                     var CargarJson = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.SessionValue>>(await response.Content.ReadAsStringAsync());
                     if (CargarJson.Count > 0)

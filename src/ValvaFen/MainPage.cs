@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Threading;
 using ValvaFen.Modelo;
 using ValvaFen.Vistas;
 using Xamarin.Essentials;
@@ -44,9 +43,7 @@ namespace ValvaFen
                     });
                     var httpClient = new HttpClient();
                     httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
-                    CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
                     var response = await httpClient.PostAsync(url, stringContent);
-                    var responseStatusCode = Int32.Parse(Convert.ToInt32(response.StatusCode).ToString());
                     var httpResult = await response.Content.ReadAsStringAsync();
 
                     var lstchek = JsonConvert.DeserializeObject<List<SessionValue>>(httpResult);
@@ -100,9 +97,7 @@ namespace ValvaFen
                 });
                 var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
-                CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
                 var response = await httpClient.PostAsync(url, stringContent);
-                var responseStatusCode = Int32.Parse(Convert.ToInt32(response.StatusCode).ToString());
                 var httpResult = await response.Content.ReadAsStringAsync();
 
                 var lstchek = JsonConvert.DeserializeObject<List<SessionValue>>(httpResult);

@@ -46,9 +46,9 @@ namespace ValvaFen.Modelo
                 {
                     aes.Key = Clave;
                     var iv = new byte[16];
-                    Array.Copy(datos, iv, 16);
+                    Array.Copy(datos, iv, iv.Length);
                     aes.IV = iv;
-                    var claro = aes.CreateDecryptor().TransformFinalBlock(datos, 16, datos.Length - 16);
+                    var claro = aes.CreateDecryptor().TransformFinalBlock(datos, iv.Length, datos.Length - iv.Length);
                     return Encoding.UTF8.GetString(claro);
                 }
             }
