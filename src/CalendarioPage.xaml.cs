@@ -110,12 +110,12 @@ namespace ValvaFen.Vistas
             }
             catch
             {
-                List<CalendarioList> item2 = new List<CalendarioList>();
+                List<CalendarioList> lista = new List<CalendarioList>();
                 CalendarioList item = new CalendarioList();
                 item.DescripcionText = "\n\n¡De momento el servicio no esta disponible!";
 
-                item2.Add(item);
-                return item2;
+                lista.Add(item);
+                return lista;
             }
             
 

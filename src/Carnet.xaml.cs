@@ -21,14 +21,14 @@ namespace ValvaFen.Vistas
         /// Wired in XAML to the card policy button; SystemPreferred opens an in-app browser where
         /// the platform offers one.
         /// </summary>
-        async void Button_Clicked(object sender, EventArgs e)
+        async void PoliticasButton_Clicked(object sender, EventArgs e)
         {
             await Browser.OpenAsync("https://docs.campus.example/uploads/documentos/POL-024a.pdf", BrowserLaunchMode.SystemPreferred);
         }
         /// <summary>
         /// Wired in XAML to the theatre conduct button.
         /// </summary>
-        async void Button_Clicked_1(object sender, EventArgs e)
+        async void ConductaButton_Clicked(object sender, EventArgs e)
         {
             await Browser.OpenAsync("https://docs.campus.example/uploads/documentos/PROT-60.1.pdf", BrowserLaunchMode.SystemPreferred);
         }

@@ -34,10 +34,10 @@ namespace ValvaFen.Vistas
                 IRestResponse response = await client.ExecuteAsync(request);
                 // An empty or non-JSON body makes this throw or return null, so both end in the
                 // catch below and show the "service unavailable" row.
-                List<ValvaFen.Modelo.Clubs> ClubS = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.Clubs>>(response.Content);
-                if (ClubS.Count > 0)
+                List<ValvaFen.Modelo.Clubs> listClubs = JsonConvert.DeserializeObject<List<ValvaFen.Modelo.Clubs>>(response.Content);
+                if (listClubs.Count > 0)
                 {
-                    foreach (var item in ClubS)
+                    foreach (var item in listClubs)
                     {
                         ClubsList nuevo = new ClubsList();
                         nuevo.IdClub = item.IdClub;

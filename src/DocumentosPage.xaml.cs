@@ -26,8 +26,8 @@ namespace ValvaFen.Vistas
         protected override async void OnAppearing()
         {
             // Runs on every appearance, refetching the list each time.
-            var Documento = await GetDocumentos();
-            ListaDocumentos.ItemsSource = Documento;
+            var documentos = await GetDocumentos();
+            ListaDocumentos.ItemsSource = documentos;
             base.OnAppearing();
         }
         private async System.Threading.Tasks.Task<List<DocumentoList>> GetDocumentos()
@@ -40,24 +40,24 @@ namespace ValvaFen.Vistas
                 Solicitud.AddParameter("IdC", Application.Current.Properties["IdCarrera"].ToString());
                 Solicitud.AddParameter("m", Application.Current.Properties["Matricula"].ToString());
                 var consulta = await Cliente.ExecuteAsync(Solicitud);
-                string prueba = String.Empty;
+                string procesoAnterior = String.Empty;
 
-                List<Documento> posicionl = JsonConvert.DeserializeObject<List<Documento>>(consulta.Content);
+                List<Documento> documentos = JsonConvert.DeserializeObject<List<Documento>>(consulta.Content);
             
 
-                if (posicionl.Count > 0)
+                if (documentos.Count > 0)
                 {
-                    foreach (var item in posicionl)
+                    foreach (var item in documentos)
                     {
                         var registro = new DocumentoList();
                         // Only the first record in each run of equal Proceso values gets icon and
                         // header, so records must arrive grouped: A, A, B puts headers on rows 1
                         // and 3.
-                        if (prueba != item.Proceso)
+                        if (procesoAnterior != item.Proceso)
                         {
                             registro.Imagen = "siguientee.png";
                             registro.Proceso = "Proceso:" + item.Proceso;
-                            prueba = item.Proceso;
+                            procesoAnterior = item.Proceso;
                         }
                         registro.ValorText += "Documento:\n" + item.NombreDocumento + "\n";
                         // Only 1 counts as delivered; anything else shows NO.

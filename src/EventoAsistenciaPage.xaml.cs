@@ -20,11 +20,11 @@ namespace ValvaFen.Vistas
 
         private async void ScanButton_Clicked(object sender, System.EventArgs e)
         {
-            // The loader covers the whole scan flow and is hidden again once GetAsync returns,
-            // since GetAsync catches its own exceptions.
+            // The loader covers the whole scan flow and is hidden again once
+            // RegistrarAsistenciaAsync returns, since it catches its own exceptions.
             loader.IsRunning = true;
             loader.IsVisible = true;
-            await GetAsync();
+            await RegistrarAsistenciaAsync();
             loader.IsRunning = false;
             loader.IsVisible = false;
           
@@ -34,7 +34,7 @@ namespace ValvaFen.Vistas
         /// Scan, decrypt the event id, load the event, check its time window, read the location,
         /// post the attendance and then re-read it for display. Returns "" or an error text.
         /// </summary>
-        private async Task<string> GetAsync()
+        private async Task<string> RegistrarAsistenciaAsync()
         {
             try
             {

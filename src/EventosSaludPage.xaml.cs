@@ -39,8 +39,8 @@ namespace ValvaFen.Vistas
                 // placeholder row is returned instead of an empty list.
                 if (eventosCarnet.Where(x => x.IdTipoEvento == "581").Count() > 0)
                 {
-                    string text = "";
-                    int num = 0;
+                    string mes = "";
+                    int i = 0;
                     foreach (EventosCarnet item in eventosCarnet.Where(x => x.IdTipoEvento == "581"))
                     {
                         EventosList eventosList = new EventosList();
@@ -49,7 +49,7 @@ namespace ValvaFen.Vistas
                         // event and each change of month get a coloured header with the month
                         // name. Later events in the same month show "-" on a transparent band.
                         // Example: Mes values A, A, B give headers "A", "-", "B".
-                        if (num == 0)
+                        if (i == 0)
                         {
                             eventosList.Color = "#34495e";
                             eventosList.MesTxt = item.Mes;
@@ -66,9 +66,9 @@ namespace ValvaFen.Vistas
                             {
                                 eventosList.IsEnlace = false;
                             }
-                            text = item.Mes;
+                            mes = item.Mes;
                         }
-                        else if (text == item.Mes)
+                        else if (mes == item.Mes)
                         {
                             eventosList.Color = "Transparent";
                             eventosList.MesTxt = "-";
@@ -85,7 +85,7 @@ namespace ValvaFen.Vistas
                             {
                                 eventosList.IsEnlace = false;
                             }
-                            text = item.Mes;
+                            mes = item.Mes;
                         }
                         else
                         {
@@ -104,28 +104,28 @@ namespace ValvaFen.Vistas
                             {
                                 eventosList.IsEnlace = false;
                             }
-                            text = item.Mes;
+                            mes = item.Mes;
                         }
-                        text = item.Mes;
-                        num++;
+                        mes = item.Mes;
+                        i++;
                         list.Add(eventosList);
                     }
                     return list;
                 }
                 // The placeholder sets only DescripcionText, so IsEnlace stays false and the link
                 // button stays hidden.
-                EventosList eventosList2 = new EventosList();
-                eventosList2.DescripcionText = "¡No hay eventos disponibles!";
-                list.Add(eventosList2);
+                EventosList aviso = new EventosList();
+                aviso.DescripcionText = "¡No hay eventos disponibles!";
+                list.Add(aviso);
                 return list;
             }
             catch
             {
-                List<EventosList> list2 = new List<EventosList>();
-                EventosList eventosList3 = new EventosList();
-                eventosList3.DescripcionText = "¡De momento el servicio no esta disponible!";
-                list2.Add(eventosList3);
-                return list2;
+                List<EventosList> list = new List<EventosList>();
+                EventosList aviso = new EventosList();
+                aviso.DescripcionText = "¡De momento el servicio no esta disponible!";
+                list.Add(aviso);
+                return list;
             }
         }
 

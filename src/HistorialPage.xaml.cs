@@ -30,7 +30,7 @@ namespace ValvaFen.Vistas
             Semestre.Text="Semestre: 1";
             base.OnAppearing();
         }
-        private async System.Threading.Tasks.Task<List<CalificacionList>> GetHistorial(string contador)
+        private async System.Threading.Tasks.Task<List<CalificacionList>> GetHistorial(string semestre)
         {
             List<CalificacionList> lista=new List<CalificacionList>();
             // The method never throws and always returns at least one row, so the ListView is
@@ -45,7 +45,7 @@ namespace ValvaFen.Vistas
                 // catch also reports as the service being unavailable.
                 request.AddParameter("M",Xamarin.Forms.Application.Current.Properties["Matricula"].ToString());
                 request.AddParameter("IdCa",Xamarin.Forms.Application.Current.Properties["IdCarrera"].ToString());
-                request.AddParameter("S",contador);
+                request.AddParameter("S",semestre);
             
                 IRestResponse response = await client.ExecuteAsync(request);
                 // Empty content deserializes to null, so the Count check throws and the catch

@@ -198,9 +198,9 @@ namespace ValvaFen.Vistas
                 {
                    
                     // An empty result still yields one row, so the ListView never appears blank.
-                    HorarioList itemHorario2 = new HorarioList();
-                    itemHorario2.HorarioText = "\n\n¡No se ha asignado horario para el día indicado!";
-                    horario.Add(itemHorario2);
+                    HorarioList aviso = new HorarioList();
+                    aviso.HorarioText = "\n\n¡No se ha asignado horario para el día indicado!";
+                    horario.Add(aviso);
                 }
             }
             catch

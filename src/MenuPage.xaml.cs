@@ -79,7 +79,7 @@ namespace ValvaFen.Vistas
             loader.IsVisible = false;
         }
 
-        private void WelcomeButton_Clicked(object sender, EventArgs e)
+        private void CarnetButton_Clicked(object sender, EventArgs e)
         {            
             Navigation.PushModalAsync(new Carnet());
         }
@@ -140,7 +140,7 @@ namespace ValvaFen.Vistas
             loader.IsVisible = false;
         }
 
-        private async void welcomeButton_Clicked_1(object sender, EventArgs e)
+        private async void WelcomeButton_Clicked(object sender, EventArgs e)
         {
             try
             {
@@ -233,8 +233,8 @@ namespace ValvaFen.Vistas
                             Xamarin.Forms.Application.Current.Properties["IsVisibleNombre"] = item.IsVisibleNombre.ToString();
                             Xamarin.Forms.Application.Current.Properties["IsCredencialRoja"] = item.IsCredencialRoja.ToString();
                             Xamarin.Forms.Application.Current.Properties["UrlPath"] = item.UrLPath.ToString();
-                            string Device = DeviceInfo.Name + "|" + DeviceInfo.Manufacturer + "|" + DeviceInfo.Version;
-                            Xamarin.Forms.Application.Current.Properties["Dispositivo"] = Device;
+                            string dispositivo = DeviceInfo.Name + "|" + DeviceInfo.Manufacturer + "|" + DeviceInfo.Version;
+                            Xamarin.Forms.Application.Current.Properties["Dispositivo"] = dispositivo;
                             App.Current.MainPage = new MenuPage();
                         }
                     }

@@ -45,17 +45,17 @@ namespace ValvaFen.Vistas
             // The indexer throws if "Matricula" was never stored in
             // Application.Current.Properties. The portal page path is encrypted the same way as
             // the ID.
-            var Mastr = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
+            var mat = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
             var imp = Util.Encrypt("Trayectoria/InformacionAdministrativa/impresiones.aspx");
-            await Browser.OpenAsync("https://portales.campus.example/alumno/Login.aspx?Id=" + Mastr + "&Id1=" + imp);
+            await Browser.OpenAsync("https://portales.campus.example/alumno/Login.aspx?Id=" + mat + "&Id1=" + imp);
 
         }
 
         private async void EAcademicButton_Clicked(object sender, EventArgs e)
         {
-            var Mastr = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
+            var mat = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
             var Const = Util.Encrypt("Trayectoria/constancias/ConstanciasMain.aspx");
-            await Browser.OpenAsync("https://portales.campus.example/alumno/Login.aspx?Id=" + Mastr + "&Id1=" + Const);
+            await Browser.OpenAsync("https://portales.campus.example/alumno/Login.aspx?Id=" + mat + "&Id1=" + Const);
         }
 
         private async void ManualeButton_Clicked(object sender, EventArgs e)

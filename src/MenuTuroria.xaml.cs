@@ -49,14 +49,14 @@ namespace ValvaFen.Vistas
                     {
                         // Throws if "Matricula" was never stored; the catch below shows that
                         // message.
-                        string v1 = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
+                        string matricula = Util.Encrypt(Application.Current.Properties["Matricula"].ToString());
                         // Takes everything after the first '='; with no '=', IndexOf gives -1 and
-                        // v2 is the whole URL. For "…?Id=42", v2 is "42".
-                        string v2 = respuesta.Substring(respuesta.IndexOf("=") + 1, respuesta.Length - (respuesta.IndexOf("=") + 1));
-                        string v2Encrypted = Util.Encrypt(v2);
-                        // Replace swaps every occurrence of v2, not only the one after '='.
-                        respuesta = respuesta.Replace(v2, v2Encrypted);
-                        await Xamarin.Essentials.Browser.OpenAsync(new Uri(respuesta + "&Id1=" + v1), BrowserLaunchMode.SystemPreferred);
+                        // valor is the whole URL. For "…?Id=42", valor is "42".
+                        string valor = respuesta.Substring(respuesta.IndexOf("=") + 1, respuesta.Length - (respuesta.IndexOf("=") + 1));
+                        string valorCifrado = Util.Encrypt(valor);
+                        // Replace swaps every occurrence of valor, not only the one after '='.
+                        respuesta = respuesta.Replace(valor, valorCifrado);
+                        await Xamarin.Essentials.Browser.OpenAsync(new Uri(respuesta + "&Id1=" + matricula), BrowserLaunchMode.SystemPreferred);
                     }
                 }
                 catch (Exception ex) {

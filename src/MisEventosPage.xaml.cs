@@ -19,8 +19,8 @@ namespace ValvaFen.Vistas
         protected override async void OnAppearing()
         {
             // Runs on every appearance, so the list is fetched again each time the page is shown.
-            List<EventosList> l = await GetEventos();
-            ListMisEventos.ItemsSource = l;
+            List<EventosList> lista = await GetEventos();
+            ListMisEventos.ItemsSource = lista;
             base.OnAppearing();
         }
 

@@ -16,8 +16,8 @@ namespace ValvaFen.Vistas
 
         protected override async void OnAppearing()
         {
-            List<Modelo.Universal> UNIVERSALES = await GetUniversal();
-            ListUniversal.ItemsSource = UNIVERSALES;
+            List<Modelo.Universal> universales = await GetUniversal();
+            ListUniversal.ItemsSource = universales;
             base.OnAppearing();
         }
 
@@ -40,9 +40,9 @@ namespace ValvaFen.Vistas
                     Universales = new List<Modelo.Universal>();
                     // The notice is one item with only Universidad set, so it fills the header
                     // label and the other labels stay blank.
-                    Modelo.Universal abc = new Modelo.Universal();
-                    abc.Universidad = "¡No se han identificado Estancias asignadas!";
-                    Universales.Add(abc);
+                    Modelo.Universal aviso = new Modelo.Universal();
+                    aviso.Universidad = "¡No se han identificado Estancias asignadas!";
+                    Universales.Add(aviso);
                 }
 
                 return Universales;
@@ -50,9 +50,9 @@ namespace ValvaFen.Vistas
             catch
             {
                 List<Modelo.Universal> Universales = new List<Modelo.Universal>();
-                Modelo.Universal abc = new Modelo.Universal();
-                abc.Universidad = "¡No se han identificado Estancias asignadas!";
-                Universales.Add(abc);
+                Modelo.Universal aviso = new Modelo.Universal();
+                aviso.Universidad = "¡No se han identificado Estancias asignadas!";
+                Universales.Add(aviso);
 
                 return Universales;
             }
