@@ -4,7 +4,7 @@ using Xunit;
 namespace ValvaFen.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on: their branches and error paths.
+    /// The rules that the pages rest on: their branches and error paths.
     /// </summary>
     public class ReglasTests
     {

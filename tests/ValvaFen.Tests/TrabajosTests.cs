@@ -7,14 +7,14 @@ using Xunit;
 namespace ValvaFen.Tests
 {
     /// <summary>
-    /// One test for each job of ../shared/DESIGN.md, numbered as there.
+    /// One test for each thing the app does, from the login to the attendance scan.
     /// </summary>
     public class TrabajosTests
     {
         const string Ana = "20230001", Bruno = "20230002", Carla = "20240101";
 
         [Fact]
-        public void J01_StartShowsTheLoginPage()
+        public void StartShowsTheLoginPage()
         {
             using var sesion = new Sesion();
             Assert.Contains("== MainPage", sesion.Inicio);
@@ -22,7 +22,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J02_LogInOpensTheMenu()
+        public void LogInOpensTheMenu()
         {
             using var sesion = new Sesion();
             var pantalla = sesion.Ejecutar("set matriculaEntry " + Ana, "set passwordEntry ana2025", "tap entrarButton");
@@ -31,7 +31,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J03_TheSavedMatriculaLogsInAgainAtTheNextStart()
+        public void TheSavedMatriculaLogsInAgainAtTheNextStart()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             sesion.Ejecutar("quit");
@@ -40,7 +40,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J04_AvisoDePrivacidadOpensItsPdf()
+        public void AvisoDePrivacidadOpensItsPdf()
         {
             using var sesion = new Sesion();
             var pantalla = sesion.Ejecutar("tap Aviso de Privacidad");
@@ -48,7 +48,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J05_CerrarSesionClearsTheSessionAndQuits()
+        public void CerrarSesionClearsTheSessionAndQuits()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var pantalla = sesion.Ejecutar("tap CerrarButton");
@@ -59,7 +59,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J06_PickingAFamilyMemberSwitchesTheSession()
+        public void PickingAFamilyMemberSwitchesTheSession()
         {
             using var sesion = Sesion.Entrar(Carla, "carla2025");
             // The services can't be reached: the session stays Carla's.
@@ -77,7 +77,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J07_CredencialShowsTheStudent()
+        public void CredencialShowsTheStudent()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var pantalla = sesion.Ejecutar("tap credencialButton");
@@ -89,7 +89,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J07_CredencialOfCareer4IsTwoTabs()
+        public void CredencialOfCareer4IsTwoTabs()
         {
             using var sesion = Sesion.Entrar(Carla, "carla2025");
             var adelante = sesion.Ejecutar("tap credencialButton");
@@ -101,14 +101,14 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J08_WelcomeOpensTheServicesAddress()
+        public void WelcomeOpensTheServicesAddress()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             Assert.Contains("BROWSER https://www.campus.example/welcome", sesion.Ejecutar("tap welcomeButton"));
         }
 
         [Fact]
-        public void J09_AcademicoShowsTheStudentsRecords()
+        public void AcademicoShowsTheStudentsRecords()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var horario = sesion.Ejecutar("tap academicoButton", "tap HorarioButon");
@@ -130,7 +130,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J10_EstadoDeCuentaPaysTheOldestUnpaidCharge()
+        public void EstadoDeCuentaPaysTheOldestUnpaidCharge()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var cuenta = sesion.Ejecutar("tap finanzasButton", "tap EstadoCuentaButton");
@@ -142,7 +142,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J11_ServiciosMenuOpensCalendarAndLinks()
+        public void ServiciosMenuOpensCalendarAndLinks()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var calendario = sesion.Ejecutar("tap serviciosButton", "tap EventosButton");
@@ -157,7 +157,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J12_TutoriaOpensDiagnosticoAndProtocolo()
+        public void TutoriaOpensDiagnosticoAndProtocolo()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var diagnostico = Sesion.Navegador(sesion.Ejecutar("tap tutoriaButton", "tap ManualButon"));
@@ -168,7 +168,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J13_SuccessMenuOpensItsPages()
+        public void SuccessMenuOpensItsPages()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             Assert.Contains("== NavigationPage > ConstruccionPage", sesion.Ejecutar("tap successButton", "tap SkillsButon"));
@@ -180,7 +180,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J14_MasterCarnetMenuOpensEachSection()
+        public void MasterCarnetMenuOpensEachSection()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             var carnet = sesion.Ejecutar("tap successButton", "tap citizenButton", "tap Código de conducta en el Teatro");
@@ -200,7 +200,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J15_ScanningAnEventChecksInThenOut()
+        public void ScanningAnEventChecksInThenOut()
         {
             using var sesion = Sesion.Entrar(Bruno, "bruno2025");
             var qr = Util.Encrypt("108");
@@ -220,7 +220,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J16_HomeArrowsLeadBack()
+        public void HomeArrowsLeadBack()
         {
             using var sesion = Sesion.Entrar(Ana, "ana2025");
             Assert.Contains("== MenuAcademico", sesion.Ejecutar("tap academicoButton", "tap HorarioButon", "tap HomeButton"));
@@ -234,7 +234,7 @@ namespace ValvaFen.Tests
         }
 
         [Fact]
-        public void J17_MapaAndWelcomeHoldTheirAddresses()
+        public void MapaAndWelcomeHoldTheirAddresses()
         {
             using var sesion = new Sesion();
             var mapa = (WebView)new MapaPage().Content;
