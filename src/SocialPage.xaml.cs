@@ -167,7 +167,7 @@ namespace ValvaFen.Vistas
             }
             catch
             {
-                await DisplayAlert("Error", $"No ha sido posible abrir el enlace, intente más tarde", "Ok");
+                await DisplayAlert("Error", "No ha sido posible abrir el enlace, intente más tarde", "Ok");
             }
         }
 

@@ -80,7 +80,7 @@ namespace ValvaFen
                     await DisplayAlert("Advertencia", "Favor de introducir sus datos", "OK");
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await DisplayAlert("Advertencia", "El servicio no se encuentra disponible, intenta en otro momento", "OK");
             }
@@ -129,7 +129,7 @@ namespace ValvaFen
                     await DisplayAlert("Advertencia", "Tu acceso no es correcto, verifica tu matricula y contraseña", "OK");
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 await DisplayAlert("Advertencia", "El servicio no se encuentra disponible, intenta en otro momento", "OK");
             }
